@@ -11,9 +11,9 @@ public class AboutSceneInfo : MonoBehaviour {
 	static GameObject complexTextObject = null;
 	
 	static void FindTextObjects () {
-		// Unity names the instance created in KigaManager.Start "InfoAboutScene(Clone)".
-		complexTextObject = KigaUtils.GO ("InfoAboutScene(Clone)");
-		sceneText = KigaUtils.GO("SceneText");
+		// Unity names the instance created in DalsadexManager.Start "InfoAboutScene(Clone)".
+		complexTextObject = DalsadexUtils.GO ("InfoAboutScene(Clone)");
+		sceneText = DalsadexUtils.GO("SceneText");
 	}
 
 	void Awake () {

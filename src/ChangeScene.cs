@@ -39,7 +39,7 @@ public class ChangeScene : MonoBehaviour
 		{
 			if(who != null)
 			{
-				DalsadexState state = (DalsadexState)who.GetComponent("DalsadexState");
+				KigaState state = (KigaState)who.GetComponent("KigaState");
 				if(state  != null)
 				{
 				if(state.state == this.state)

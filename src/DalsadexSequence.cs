@@ -14,7 +14,7 @@ public class DalsadexSequence : MonoBehaviour {
 	public bool noMiddleSteps;
 	public GameObject lineElement;
 	public bool firstElementIsTheLast;
-	public DalsadexAction[] stateTo;
+	public KigaAction[] stateTo;
 	public bool newStateAsRed;
 	public bool hideWhenFinished;
 	public AudioClip singleSequenceStepClip;
@@ -339,7 +339,7 @@ public class DalsadexSequence : MonoBehaviour {
 	/// <summary>
 	/// Parameter names shorter than 3 characters are ignored.
 	/// </summary>
-	private void setAnimatorParam(DalsadexAction Kigaaction)
+	private void setAnimatorParam(KigaAction Kigaaction)
 	{
 		if(Kigaaction.animatorParam == null)
 			return;
@@ -348,16 +348,16 @@ public class DalsadexSequence : MonoBehaviour {
 		Animator component = (Animator)Kigaaction.obj.GetComponent("Animator");
 		if(component != null)
 		{
-			if(Kigaaction.animatorParamType == DalsadexActionType.Set)
+			if(Kigaaction.animatorParamType == KigaActionType.INIT)
 			{
 				component.SetInteger(Kigaaction.animatorParam, Kigaaction.animatorValue);
 			}
-			else if(Kigaaction.animatorParamType == DalsadexActionType.Sum)
+			else if(Kigaaction.animatorParamType == KigaActionType.INCREMENT)
 			{
 				int value = component.GetInteger(Kigaaction.animatorParam) + Kigaaction.animatorValue;
 				component.SetInteger(Kigaaction.animatorParam, value);
 			}
-			else if(Kigaaction.animatorParamType == DalsadexActionType.Dec)
+			else if(Kigaaction.animatorParamType == KigaActionType.DEINCREMENT)
 			{
 				int value = component.GetInteger(Kigaaction.animatorParam) - Kigaaction.animatorValue;
 				component.SetInteger(Kigaaction.animatorParam, value);
@@ -367,7 +367,7 @@ public class DalsadexSequence : MonoBehaviour {
 
 	private void clickEvent()
 	{
-		foreach(DalsadexAction Kigaaction in stateTo)
+		foreach(KigaAction Kigaaction in stateTo)
 		{
 			setState(Kigaaction.obj, Kigaaction.actionType, Kigaaction.value);
 			if(Kigaaction.audioClip != null)
@@ -390,7 +390,7 @@ public class DalsadexSequence : MonoBehaviour {
 		if(obj == null)
 			return -1;
 		
-		DalsadexState state = (DalsadexState)obj.GetComponent("DalsadexState");
+		KigaState state = (KigaState)obj.GetComponent("KigaState");
 		
 		if(state == null)
 			return -1;
@@ -398,25 +398,25 @@ public class DalsadexSequence : MonoBehaviour {
 		return state.state;
 	}
 
-	private void setState(GameObject obj, DalsadexActionType type , int value)
+	private void setState(GameObject obj, KigaActionType type , int value)
 	{
 		if(obj == null)
 			return;
 		
-		DalsadexState state = (DalsadexState)obj.GetComponent("DalsadexState");
+		KigaState state = (KigaState)obj.GetComponent("KigaState");
 		
 		if(state == null)
 			return;
 		
-		if(type == DalsadexActionType.Sum)
+		if(type == KigaActionType.INCREMENT)
 		{
 			state.state += value;
 		}
-		else if(type == DalsadexActionType.Dec)
+		else if(type == KigaActionType.DEINCREMENT)
 		{
 			state.state -= value;
 		}
-		else if(type == DalsadexActionType.Set)
+		else if(type == KigaActionType.INIT)
 		{
 			state.state = value;
 		}

@@ -23,14 +23,14 @@ public abstract class DalsadexUtils
         return FindGameObject(name);
     }
     /// <summary>
-    /// Returns -1 when the object is null or has no DalsadexState, so -1 must not be used as a real
+    /// Returns -1 when the object is null or has no KigaState, so -1 must not be used as a real
     /// state.
     /// </summary>
     public static int getState(GameObject obj)
     {
         if (obj == null)
             return -1;
-        DalsadexState state = (DalsadexState)obj.GetComponent ("DalsadexState");
+        KigaState state = (KigaState)obj.GetComponent ("KigaState");
         if (state == null)
             return -1;
         return state.state;
@@ -42,14 +42,14 @@ public abstract class DalsadexUtils
             anim.enabled = state;
     }
     /// <summary>
-    /// Null objects and objects without DalsadexState are ignored. Setting state 0 also disables the
+    /// Null objects and objects without KigaState are ignored. Setting state 0 also disables the
     /// Animator, which freezes the current pose.
     /// </summary>
     public static void setState(GameObject obj, int value)
     {
         if (obj == null)
             return;
-        DalsadexState state = (DalsadexState)obj.GetComponent ("DalsadexState");
+        KigaState state = (KigaState)obj.GetComponent ("KigaState");
         if (state == null)
             return;
         state.state = value;

@@ -69,7 +69,7 @@ public class KigaOldManager : MonoBehaviour
                 else if (canBeDragged(recipient))
                 {
                     behaviour.nextBehaviourTime = Time.time + behaviour.waittime;
-                    KigaTouched kt = new KigaTouched();
+                    DalsadexSequence.DalsadexTouched kt = new DalsadexSequence.DalsadexTouched();
                     kt.touchId = fingerID;
                     kt.touchedObject = recipient;
                     Animator anim = (Animator)kt.touchedObject.GetComponent("Animator");
@@ -127,7 +127,7 @@ public class KigaOldManager : MonoBehaviour
                     if (evn != null)
                     {
                         Debug.Log ("test 2");
-                        if (evn.actionType == KigaDragType.CLICK)
+                        if (evn.actionType == DalsadexDragType.CLICK)
                         {
                         }
                     }
@@ -146,7 +146,7 @@ public class KigaOldManager : MonoBehaviour
 
         foreach (KigaElement behaviour in behaviours)
         {
-            if (behaviour.dragType == KigaDragType.CLICK)
+            if (behaviour.dragType == DalsadexDragType.CLICK)
             {
                 if (behaviour.source == obj)
                 {
@@ -184,7 +184,7 @@ public class KigaOldManager : MonoBehaviour
         {
                         
         }
-        return KigaUtils.GO(name);
+        return DalsadexUtils.GO(name);
 
     }
 
@@ -209,7 +209,7 @@ public class KigaOldManager : MonoBehaviour
         {
             return;
         }
-        KigaTouched tsrc = (KigaTouched)hashtable[fingerID];
+        DalsadexSequence.DalsadexTouched tsrc = (DalsadexSequence.DalsadexTouched)hashtable[fingerID];
         if (tsrc == null)
         {
             return;
@@ -260,7 +260,7 @@ public class KigaOldManager : MonoBehaviour
         {
             return;
         }
-        KigaTouched tsrc = (KigaTouched)hashtable[fingerID];
+        DalsadexSequence.DalsadexTouched tsrc = (DalsadexSequence.DalsadexTouched)hashtable[fingerID];
         if (tsrc == null)
         {
             return;
@@ -675,7 +675,7 @@ public class KigaOldManager : MonoBehaviour
         int dstate = getState(dest);
         foreach (KigaElement behaviour in behaviours)
         {
-            if (behaviour.dragType == KigaDragType.DROP)
+            if (behaviour.dragType == DalsadexDragType.DROP)
             {
                 if (behaviour.destation == dest && behaviour.source == src)
                 {
@@ -750,13 +750,13 @@ public class KigaOldManager : MonoBehaviour
     /// <param name="tsrc"></param>
     /// <param name="dest"></param>
     /// <param name="deltaTime"></param>
-    private void moveEvent(KigaTouched tsrc, GameObject dest, float deltaTime)
+    private void moveEvent(DalsadexSequence.DalsadexTouched tsrc, GameObject dest, float deltaTime)
     {
         int sstate = getState(tsrc.touchedObject);
         int dstate = getState(dest);
         foreach (KigaElement behaviour in behaviours)
         {
-            if (behaviour.dragType == KigaDragType.MOVE)
+            if (behaviour.dragType == DalsadexDragType.DRAG)
             {
                 if (behaviour.destation == dest && behaviour.source == tsrc.touchedObject)
                 {
@@ -812,7 +812,7 @@ public class KigaOldManager : MonoBehaviour
         int sstate = getState(obj);
         foreach (KigaElement behaviour in behaviours)
         {
-            if (behaviour.dragType == KigaDragType.CLICK)
+            if (behaviour.dragType == DalsadexDragType.CLICK)
             {
                 if (behaviour.source == obj)
                 {
@@ -916,7 +916,7 @@ public class KigaOldManager : MonoBehaviour
 
                 // An object can be dragged if any of its DROP or MOVE rules currently matches both
                 // states; at drop time the actual target is checked again.
-                if (behaviour.dragType == KigaDragType.DROP || behaviour.dragType == KigaDragType.MOVE)
+                if (behaviour.dragType == DalsadexDragType.DROP || behaviour.dragType == DalsadexDragType.DRAG)
                 {
                     if ((behaviour.destationStateFrom <= dstate && behaviour.destationStateTo >= dstate) || (inArray(behaviour.destationsStateIn, dstate) || (behaviour.dstStateLikeDst && sstate == dstate)))
                     {
@@ -942,7 +942,7 @@ public class KigaOldManager : MonoBehaviour
         foreach (KigaElement behaviour in behaviours)
         {
 
-            if (behaviour.dragType == KigaDragType.CLICK)
+            if (behaviour.dragType == DalsadexDragType.CLICK)
             {
                 if (behaviour.source == obj)
                 {
@@ -988,7 +988,7 @@ public class KigaOldManager : MonoBehaviour
         int sstate = getState(dadElement.source);
 
         // Rules of any other drag type are never active.
-        if (dadElement.dragType == KigaDragType.CLICK)
+        if (dadElement.dragType == DalsadexDragType.CLICK)
         {
             if ((dadElement.myStateFrom <= sstate && dadElement.myStateTo >= sstate) || inArray(dadElement.myStateIn, sstate))
             {
@@ -996,7 +996,7 @@ public class KigaOldManager : MonoBehaviour
                     return true;
             }
         }
-        else if (dadElement.dragType == KigaDragType.DROP || dadElement.dragType == KigaDragType.MOVE)
+        else if (dadElement.dragType == DalsadexDragType.DROP || dadElement.dragType == DalsadexDragType.DRAG)
         {
             int dstate = getState(dadElement.destation);
             if ((dadElement.destationStateFrom <= dstate && dadElement.destationStateTo >= dstate) || (inArray(dadElement.destationsStateIn, dstate) || (dadElement.dstStateLikeDst && sstate == dstate)))

@@ -35,7 +35,7 @@ public class KigaState : MonoBehaviour {
 	/// stringParameter, and does nothing if either is missing.
 	/// </summary>
 	public void addStates(AnimationEvent value){
-		GameObject target = KigaUtils.FindGameObject(value.stringParameter);
+		GameObject target = DalsadexUtils.FindGameObject(value.stringParameter);
 		if(target != null){
 			KigaState targetState = target.GetComponent<KigaState>();
 			if(targetState != null){

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using NodeEditorFramework;
 using IxriTix;
-using KigaExtras;
 
 
 	/// <summary>
@@ -11,7 +10,7 @@ using KigaExtras;
 	/// and one "out" socket.
 	/// </summary>
 	[Node(false, "RandomNode")]
-	public class RandomNode : KigaNode {
+	public class RandomNode : DalsadexNode {
 		[HideInInspector]
 		public const string ID = "RandomNode";
 		[HideInInspector]
@@ -58,9 +57,9 @@ using KigaExtras;
 			node.InitBase();
 
 			node.oneTexturePerGO = oneTexturePerGO;
-			node.randomObjects = KigaUtils.listDuplicate<GameObject>(randomObjects);
-			node.randomPositions = KigaUtils.listDuplicate<GameObject>(randomPositions);
-			node.randomTextures = KigaUtils.listDuplicate<Texture2D>(randomTextures);
+			node.randomObjects = DalsadexUtils.listDuplicate(randomObjects);
+			node.randomPositions = DalsadexUtils.listDuplicate(randomPositions);
+			node.randomTextures = DalsadexUtils.listDuplicate(randomTextures);
 			node.deactiviteHidden = deactiviteHidden;
 
 			return node;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using NodeEditorFramework;
 using IxriTix;
-using KigaExtras;
 using AdvancedInspector;
 
 
@@ -11,7 +10,7 @@ using AdvancedInspector;
 	/// Entry node: it has an output but no input, so the input loop in NodeGUI draws nothing.
 	/// </summary>
 	[Node(false, "StartNode")]
-	public class StartNode : KigaNode {
+	public class StartNode : DalsadexNode {
 		public const string ID = "StartNode";
 		public override string GetID { get { return ID; } }
 
@@ -34,7 +33,7 @@ using AdvancedInspector;
 		/// </summary>
 		private System.Collections.IList ValidEnumValues()
 		{
-			return new[] { ActionOnGOType.acceptObjectChoosing, ActionOnGOType.endChoosing };
+			return new[] { ActionOnGOType.SHOW, ActionOnGOType.HIDE };
 		}
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using NodeEditorFramework;
 using IxriTix;
-using KigaExtras;
 
 
 	/// <summary>
@@ -11,7 +10,7 @@ using KigaExtras;
 	/// and one "out" socket.
 	/// </summary>
 	[Node(false, "WaitNode")]
-	public class WaitNode : KigaNode {
+	public class WaitNode : DalsadexNode {
 		[HideInInspector]
 		public const string ID = "WaitNode";
 		[HideInInspector]
@@ -68,8 +67,8 @@ using KigaExtras;
 			// A new list, so adding or removing actions on one node does not change the other
 			// node's list.
 			node.endActionOnGO = new List<ActionOnGO>(endActionOnGO);
-			node.conditionObjects = KigaUtils.listDuplicate<GameObject>(conditionObjects);
-			node.conditionTextures = KigaUtils.listDuplicate<Texture2D>(conditionTextures);
+			node.conditionObjects = DalsadexUtils.listDuplicate(conditionObjects);
+			node.conditionTextures = DalsadexUtils.listDuplicate(conditionTextures);
 			node.stepTime = stepTime;
 
 

@@ -267,10 +267,9 @@ namespace IxriTix
                 {
                     foreach (var token in Token.tokenList)
                     {
-                        // Only SLEEP tokens are examined here. That is the opposite of the filter
-                        // in StepUpdate, so the collider set follows the sleeping tokens' event
-                        // nodes.
-                        if (token.tokenState != TokenState.SLEEP)
+                        // SLEEP tokens are skipped, as in StepUpdate and canBeEvent, so the
+                        // collider set follows the event nodes of the tokens that take input.
+                        if (token.tokenState == TokenState.SLEEP)
                         {
                             continue;
                         }
@@ -512,7 +511,7 @@ namespace IxriTix
         }
 
         /// <summary>
-        /// Makes sure each object has DalsadexState, DalsadexAnimationState with default show and
+        /// Makes sure each object has KigaState, DalsadexAnimationState with default show and
         /// hide frames, and a 2D collider. Null entries are skipped, and objects that already have
         /// the components keep their existing frames.
         /// </summary>
@@ -524,11 +523,11 @@ namespace IxriTix
                 {
                     continue;
                 }
-                DalsadexState dalsadexState = gameObject.GetComponent<DalsadexState>();
+                KigaState dalsadexState = gameObject.GetComponent<KigaState>();
                 if (dalsadexState == null)
                 {
-                    gameObject.AddComponent<DalsadexState>();
-                    dalsadexState = gameObject.GetComponent<DalsadexState>();
+                    gameObject.AddComponent<KigaState>();
+                    dalsadexState = gameObject.GetComponent<KigaState>();
                 }
                 DalsadexAnimationState dalsadexAnimationState = gameObject.GetComponent<DalsadexAnimationState>();
                 if (dalsadexAnimationState == null)
@@ -584,7 +583,7 @@ namespace IxriTix
         }
 
 
-        public List<DalsadexElement> GetActiveElements()
+        public List<KigaElement> GetActiveElements()
         {
             return null;
         }
@@ -1191,9 +1190,9 @@ namespace IxriTix
                             GameObject srcObj = findGameObjectForToken(a.copyTextureSource, token);
                             if (srcObj != null)
                         {
-                            var srcDalsadexState = srcObj.GetComponent<DalsadexState>();
+                            var srcKigaState = srcObj.GetComponent<KigaState>();
                             var srcDalsadexAniamtionState = srcObj.GetComponent<DalsadexAnimationState>();
-                            if (srcDalsadexState == null || srcDalsadexAniamtionState == null)
+                            if (srcKigaState == null || srcDalsadexAniamtionState == null)
                             {
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();
                                 if(gmSR != null && gmSR.sprite != null)
@@ -1207,7 +1206,7 @@ namespace IxriTix
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();//in case of 8 action it will get the next texture to the current one (or pointed as copyTextureSource)
                                 if (gmSR != null && gmSR.sprite != null)
                                 {
-                                    var texture = srcDalsadexAniamtionState.findNextTexture(srcDalsadexState.state);
+                                    var texture = srcDalsadexAniamtionState.findNextTexture(srcKigaState.state);
                                         int indx4 = DalsadexUtils.AddTextureIfNotExists(obj, texture);
                                         DalsadexUtils.setState(obj, indx4);
                                 }

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using IxriTix;
-using IxriTix.SpecialObjects;
 using NodeEditorFramework;
-using NodeEditorFramework.Kiga;
 
 
 
-public class KigaManager : MonoBehaviour {
+public class DalsadexManager : MonoBehaviour {
 
 	/// <summary>
 	/// Start resets this to empty. The empty default keeps the foreach loops as no-ops.
@@ -117,28 +115,28 @@ public class KigaManager : MonoBehaviour {
 						if (token.CurrentNode is EventNode){
 						EventNode enode = (token.CurrentNode as EventNode);
 
-						if (enode.actionType == KigaDragType.Click){
+						if (enode.actionType == DalsadexDragType.CLICK){
 							if (algorithm.canBeClicked(token, recipient)){
 								token.touchedObject = recipient;
 								clickEvent(token, recipient);
 							}
-						}else if (enode.actionType == KigaDragType.Move){
+						}else if (enode.actionType == DalsadexDragType.DRAG){
 							if (algorithm.canBeMoved(token, recipient)){
 								AddTouchedObject(token, fingerID, recipient);
 							}
-						}else if (enode.actionType == KigaDragType.Drag){
+						}else if (enode.actionType == DalsadexDragType.DROP){
 							if (algorithm.canBeDragged(token, recipient)){
 								AddTouchedObject(token, fingerID, recipient);
 							}
-						}else if (enode.actionType == KigaDragType.Round){
+						}else if (enode.actionType == DalsadexDragType.ROUND){
 							if (algorithm.canBeRound(token, recipient)){
 								AddTouchedObject(token, fingerID, recipient);
 							}
-						}else if (enode.actionType == KigaDragType.MultiDrag){
+						}else if (enode.actionType == DalsadexDragType.MATCH){
 							if (algorithm.canBeMatchDragged(token, recipient)){
 								AddTouchedObject(token, fingerID, recipient);
 							}
-						}else if (enode.actionType == KigaDragType.Check){
+						}else if (enode.actionType == DalsadexDragType.CHECKBOX_CLICK){
 							if (algorithm.canBeChecked(token, recipient)){
 								token.touchedObject = recipient;
 								checkedEvent(token, recipient);
@@ -222,12 +220,12 @@ public class KigaManager : MonoBehaviour {
 			
 			// The collider state is saved, turned off for the raycast below, and restored at the
 			// end of the loop body.
-			bool state = KigaUtils.getCollider2dState(actToken.touchedObject);
+			bool state = DalsadexUtils.getCollider2dState(actToken.touchedObject);
 			
-			KigaUtils.setCollider2dState(actToken.touchedObject, false);
+			DalsadexUtils.setCollider2dState(actToken.touchedObject, false);
 			
 			
-			if ((actToken.CurrentNode as EventNode).actionType == KigaDragType.Move){
+			if ((actToken.CurrentNode as EventNode).actionType == DalsadexDragType.DRAG){
 				RaycastHit2D hit = hitObject(position);
 				
 				if (hit && hit.transform != null && hit.transform.gameObject != null){
@@ -247,7 +245,7 @@ public class KigaManager : MonoBehaviour {
 					}
 				}
 			}
-			else if ((actToken.CurrentNode as EventNode).actionType == KigaDragType.Round){
+			else if ((actToken.CurrentNode as EventNode).actionType == DalsadexDragType.ROUND){
 				// For Round gestures the guide line follows the finger on every move.
 				algorithm.changeLinePosition(actToken, newPosition, true);
 
@@ -271,7 +269,7 @@ public class KigaManager : MonoBehaviour {
 			if (!toRemove)
 			actToken.touchedObject.transform.position = newPosition;
 			
-			KigaUtils.setCollider2dState (actToken.touchedObject, state);
+			DalsadexUtils.setCollider2dState (actToken.touchedObject, state);
 		}
 	}
 	
@@ -327,11 +325,11 @@ public class KigaManager : MonoBehaviour {
 				an.enabled = true;
 			}
 			
-			bool state = KigaUtils.getCollider2dState(actToken.touchedObject);
+			bool state = DalsadexUtils.getCollider2dState(actToken.touchedObject);
 			
-			KigaUtils.setCollider2dState(actToken.touchedObject, false);
+			DalsadexUtils.setCollider2dState(actToken.touchedObject, false);
 			
-			if ((actToken.CurrentNode as EventNode).actionType == KigaDragType.Drag){
+			if ((actToken.CurrentNode as EventNode).actionType == DalsadexDragType.DROP){
 				RaycastHit2D hit = hitObject(position);
 				
 				if (hit && hit.transform != null && hit.transform.gameObject != null){
@@ -349,7 +347,7 @@ public class KigaManager : MonoBehaviour {
 					}
 				}
 			}
-			else if ((actToken.CurrentNode as EventNode).actionType == KigaDragType.MultiDrag){
+			else if ((actToken.CurrentNode as EventNode).actionType == DalsadexDragType.MATCH){
 				RaycastHit2D hit = hitObject(position);
 				
 				if (hit && hit.transform != null && hit.transform.gameObject != null){
@@ -366,7 +364,7 @@ public class KigaManager : MonoBehaviour {
 					}
 				}
 			}
-			else if ((actToken.CurrentNode as EventNode).actionType == KigaDragType.Round &&
+			else if ((actToken.CurrentNode as EventNode).actionType == DalsadexDragType.ROUND &&
 			         (actToken.CurrentNode as EventNode).resetSteps){
 				// With resetSteps set, lifting the finger restarts the circling count and hides
 				// the line.
@@ -375,7 +373,7 @@ public class KigaManager : MonoBehaviour {
 				algorithm.ChangeOccured();
 			}
 			
-			KigaUtils.setCollider2dState(actToken.touchedObject, state);
+			DalsadexUtils.setCollider2dState(actToken.touchedObject, state);
 		}
 		// This always runs on touch up, so the finger entry never outlives the touch.
 		RemoveTouchedObject(fingerID, tokensTouched);
@@ -421,7 +419,7 @@ public class KigaManager : MonoBehaviour {
 		int d = getState(dest);
 		
 		foreach (KigaElement actElement in this.behaviours){
-			if (actElement.dragType == KigaDragType.Drag &&
+			if (actElement.dragType == DalsadexDragType.DROP &&
 			    actElement.destation == dest && actElement.source == src){
 				
 				// A destination matches if its state is inside [From, To], listed in
@@ -460,12 +458,12 @@ public class KigaManager : MonoBehaviour {
 			return;
 		Animator an = (Animator) dadaction.obj.GetComponent("Animator");
 		if (an != null){
-			if (dadaction.animatorParamType == KigaActionType.SetState){
+			if (dadaction.animatorParamType == KigaActionType.INIT){
 				an.SetInteger(dadaction.animatorParam, dadaction.animatorValue);
-			}else if (dadaction.animatorParamType == KigaActionType.AddState){
+			}else if (dadaction.animatorParamType == KigaActionType.INCREMENT){
 				int value = an.GetInteger(dadaction.animatorParam) + dadaction.animatorValue;
 				an.SetInteger(dadaction.animatorParam, value);
-			}else if (dadaction.animatorParamType == KigaActionType.SubState){
+			}else if (dadaction.animatorParamType == KigaActionType.DEINCREMENT){
 				int value = an.GetInteger(dadaction.animatorParam) - dadaction.animatorValue;
 				an.SetInteger(dadaction.animatorParam, value);
 			}
@@ -473,13 +471,13 @@ public class KigaManager : MonoBehaviour {
 	}
 
 	
-	private void dropEvent(KigaTouched tsrc, GameObject dest, float deltaTime){
+	private void dropEvent(DalsadexSequence.DalsadexTouched tsrc, GameObject dest, float deltaTime){
 		
 		int s = getState(tsrc.touchedObject);
 		int d = getState(dest);
 		
 		foreach (KigaElement actElement in this.behaviours){
-			if (actElement.dragType == KigaDragType.Move &&
+			if (actElement.dragType == DalsadexDragType.DRAG &&
 			    actElement.destation == dest && actElement.source == tsrc.touchedObject){
 				
 				if ((actElement.destationStateFrom <= d && actElement.destationStateTo >= d) ||
@@ -548,13 +546,13 @@ public class KigaManager : MonoBehaviour {
 		if (state == null)
 			return;
 
-		if (type == KigaActionType.AddState){
+		if (type == KigaActionType.INCREMENT){
 			state.state += value;
-		}else if (type == KigaActionType.SubState){
+		}else if (type == KigaActionType.DEINCREMENT){
 			state.state -= value;
-		}else if (type == KigaActionType.SetState){
+		}else if (type == KigaActionType.INIT){
 			state.state = value;
-		}else if (type == KigaActionType.SetStateFromSrc){
+		}else if (type == KigaActionType.COPY){
 			KigaState stateSrc = (KigaState) src.GetComponent("KigaState");
 			state.state = stateSrc.state;
 		}
@@ -572,7 +570,7 @@ public class KigaManager : MonoBehaviour {
 			int d = getState(actElement.destation);
 
 			if (actElement.source == obj){
-				if (actElement.dragType == KigaDragType.Drag || actElement.dragType == KigaDragType.Move){
+				if (actElement.dragType == DalsadexDragType.DROP || actElement.dragType == DalsadexDragType.DRAG){
 					
 					bool destOk = false;
 					bool sourceOk = false;
@@ -606,7 +604,7 @@ public class KigaManager : MonoBehaviour {
 		
 		foreach (KigaElement actElement in this.behaviours){
 			
-			if (actElement.dragType == KigaDragType.Click && actElement.source == obj){
+			if (actElement.dragType == DalsadexDragType.CLICK && actElement.source == obj){
 				if (actElement.myStateFrom <= s && actElement.myStateTo >= s ||
 				    inArray(actElement.myStateIn, s)){
 					return true;
@@ -636,14 +634,14 @@ public class KigaManager : MonoBehaviour {
 		if (dadElement == null)
 			return false;
 		int s = getState(dadElement.source);
-		if (dadElement.dragType == KigaDragType.Click){
+		if (dadElement.dragType == DalsadexDragType.CLICK){
 			if (dadElement.myStateFrom <= s && dadElement.myStateTo >= s ||
 			    inArray(dadElement.myStateIn, s)){
 				if (!isFakeAction(dadElement)){
 					return true;
 				}
 			}
-		}else if (dadElement.dragType == KigaDragType.Drag || dadElement.dragType == KigaDragType.Move){
+		}else if (dadElement.dragType == DalsadexDragType.DROP || dadElement.dragType == DalsadexDragType.DRAG){
 			int d = getState(dadElement.destation);
 			if ((dadElement.destationStateFrom <= d && dadElement.destationStateTo >= d) ||
 			    inArray(dadElement.destationsStateIn, d) ||
@@ -683,6 +681,6 @@ public class KigaManager : MonoBehaviour {
 	}
 
 	private void setEnabled(GameObject obj, bool value){
-		KigaUtils.setCollider2dState(obj, value);
+		DalsadexUtils.setCollider2dState(obj, value);
 	}
 }
