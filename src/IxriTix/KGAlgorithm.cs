@@ -953,17 +953,17 @@ namespace IxriTix
                         }
                         if (pathNode.multitasking)
                         {
-                            lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.MULTIPLE, outputNode);
+                            lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.MULTIPLE, outputNode, false);
                         }
                         else
                         {
                             if (pathNode.onTheTrot)
                             {
-                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.ON_THE_TROT, outputNode);
+                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.ON_THE_TROT, outputNode, false);
                             }
                             else
                             {
-                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.SINGLE, outputNode);
+                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.SINGLE, outputNode, false);
                             }
                         }
                         lastToken.addParams(parList);
@@ -975,17 +975,17 @@ namespace IxriTix
                     {
                         if (pathNode.multitasking)
                         {
-                            lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.MULTIPLE, outputNode);
+                            lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.MULTIPLE, outputNode, false);
                         }
                         else
                         {
                             if (pathNode.onTheTrot)
                             {
-                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.ON_THE_TROT, outputNode);
+                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.ON_THE_TROT, outputNode, false);
                             }
                             else
                             {
-                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.SINGLE, outputNode);
+                                lastToken = new Token(token, token.tokenID, addInd++, TokenState.ACTIVE, token.pathStates, PathState.SINGLE, outputNode, false);
                             }
                         }
                         addTokens.Add(lastToken);
