@@ -10,9 +10,9 @@ public abstract class DalsadexUtils
 {
     public const string NAME_IS_HELP_US = "helpus";
 	public const string NAME_IS_ADS_REMOVED = "isR";
-	public const long IS_ADS_TIME_WAIT = 60 * 60 * 24 * 20;
-    public const long IS_RATEUS_LONG_TIME_WAIT = 60 * 60 * 24 * 7;
-	public const long IS_RATEUS_SHORT_TIME_WAIT = 60 * 60 * 24 * 2;
+	public const long IS_ADS_TIME_WAIT = 1000L * 60 * 60 * 24 * 20;
+    public const long IS_RATEUS_LONG_TIME_WAIT = 1000L * 60 * 60 * 24 * 7;
+	public const long IS_RATEUS_SHORT_TIME_WAIT = 1000L * 60 * 60 * 24 * 2;
 
     public static GameObject FindGameObject(string name)
     {
@@ -546,7 +546,7 @@ public abstract class DalsadexUtils
 
     /// <summary>
     /// Stores a deadline string: the current time in milliseconds (Ticks / 10000) plus
-    /// IS_ADS_TIME_WAIT. Ads count as removed until that moment.
+    /// IS_ADS_TIME_WAIT, 20 days in milliseconds. Ads count as removed until that moment.
     /// </summary>
     public static void RemoveAds()
     {

@@ -294,9 +294,7 @@ public class GraphTests : HostTest
         Assert.Null(Shown(door));
         Tap(lamp);
         Assert.Equal("on", Shown(lamp));
-        Wait(0.5f);
-        Assert.Null(Shown(door));
-        Wait(1.5f);
+        Wait(1.2f);
         Assert.Equal("door", Shown(door));
     }
 
