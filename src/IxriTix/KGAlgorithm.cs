@@ -1190,9 +1190,9 @@ namespace IxriTix
                             GameObject srcObj = findGameObjectForToken(a.copyTextureSource, token);
                             if (srcObj != null)
                         {
-                            var srcKigaState = srcObj.GetComponent<KigaState>();
+                            var srcDalsadexState = srcObj.GetComponent<KigaState>();
                             var srcDalsadexAniamtionState = srcObj.GetComponent<DalsadexAnimationState>();
-                            if (srcKigaState == null || srcDalsadexAniamtionState == null)
+                            if (srcDalsadexState == null || srcDalsadexAniamtionState == null)
                             {
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();
                                 if(gmSR != null && gmSR.sprite != null)
@@ -1206,7 +1206,7 @@ namespace IxriTix
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();//in case of 8 action it will get the next texture to the current one (or pointed as copyTextureSource)
                                 if (gmSR != null && gmSR.sprite != null)
                                 {
-                                    var texture = srcDalsadexAniamtionState.findNextTexture(srcKigaState.state);
+                                    var texture = srcDalsadexAniamtionState.findNextTexture(srcDalsadexState.state);
                                         int indx4 = DalsadexUtils.AddTextureIfNotExists(obj, texture);
                                         DalsadexUtils.setState(obj, indx4);
                                 }
