@@ -304,8 +304,7 @@ namespace UnityEngine
         static void Send(GameObject target, string message)
         {
             foreach (Component component in target.components.ToArray())
-                if (component is MonoBehaviour)
-                    Call(component, message);
+                Call(component, message);
         }
 
         // An exception thrown by a callback is written to the log and the frame goes on.
