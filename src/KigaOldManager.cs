@@ -365,15 +365,6 @@ public class KigaOldManager : MonoBehaviour
                             p2.audioClip = p1.audioClip;
                             p2.lastTimePlayed = p1.lastTimePlayed;
                             p2.obj = findGameObjectByName(p1.obj, obj, null);
-
-                            if (p1.obj.name == "src")
-                            {
-                                p2.obj = obj;
-                            }
-                            else
-                            {
-                                p2.obj = p1.obj;
-                            }
                             p2.value = p1.value;
 
                         }

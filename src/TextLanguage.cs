@@ -2,12 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// The scene's text in each language, in the order of languagechoice's langname, shown on this
-/// object's TextMesh in the language kept in PlayerPrefs "lang".
+/// object's TextMesh in the language kept in PlayerPrefs "lang" from the scene's start.
 /// </summary>
 public class TextLanguage : MonoBehaviour {
 
 	public string[] texts;
 	public float shownTime;
+
+	void Start() {
+		initGui();
+	}
 
 	public void initGui() {
 		GetComponent<TextMesh>().text = texts[PlayerPrefs.GetInt("lang", 1) % texts.Length];

@@ -67,6 +67,7 @@ using IxriTix;
 			// A new list, so adding or removing actions on one node does not change the other
 			// node's list.
 			node.endActionOnGO = new List<ActionOnGO>(endActionOnGO);
+			node.stepActionOnGO = new List<ActionOnGO>(stepActionOnGO);
 			node.conditionObjects = DalsadexUtils.listDuplicate(conditionObjects);
 			node.conditionTextures = DalsadexUtils.listDuplicate(conditionTextures);
 			node.stepTime = stepTime;

@@ -31,8 +31,8 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
         /// <summary>
-        /// Clones a GameObject with its components' field values and its children, named "X(Clone)",
-        /// into the loaded scene.
+        /// Clones a GameObject with its components' field values (each array copied, as Unity copies
+        /// serialized arrays) and its children, named "X(Clone)", into the loaded scene.
         /// </summary>
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -185,7 +185,7 @@ namespace UnityEngine
                 Component clone = (Component)Activator.CreateInstance(component.GetType());
                 for (Type t = component.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        field.SetValue(clone, field.GetValue(component));
+                        field.SetValue(clone, field.GetValue(component) is Array array ? array.Clone() : field.GetValue(component));
                 copy.Attach(clone);
             }
             foreach (Transform child in transform)

@@ -492,18 +492,17 @@ public class GraphTests : HostTest
     }
 
     [Fact]
-    public void A_join_with_activePathsOnFinish_moves_on_without_waiting_for_the_rest()
+    public void A_join_with_activePathsOnFinish_moves_on_without_waiting_for_the_sleeping_rest()
     {
-        GameObject x = Sprite("x", 0, 0), y = Sprite("y", 2, 0), z = Sprite("z", 4, 0);
+        GameObject x = Sprite("x", 0, 0), y = Sprite("y", 2, 0), w = Sprite("w", 6, 0), z = Sprite("z", 4, 0);
         MultiPathNode multi = Node<MultiPathNode>();
-        multi.multitasking = true;
-        EventNode tapX = Event(DalsadexDragType.CLICK, new[] { x }), tapY = Event(DalsadexDragType.CLICK, new[] { y });
-        JoinPathNode join = Branches(multi, tapX, tapY);
-        join.activePathsOnFinish = 1;
+        EventNode tapX = Event(DalsadexDragType.CLICK, new[] { x }), tapY = Event(DalsadexDragType.CLICK, new[] { y }), tapW = Event(DalsadexDragType.CLICK, new[] { w });
+        JoinPathNode join = Branches(multi, tapX, tapY, tapW);
+        join.activePathsOnFinish = 2;
         join.afterAction.Add(Action(z, ActionOnGOType.HIDE));
-        StartNode start = Start(ActionOnGOType.SHOW, x, y, z);
+        StartNode start = Start(ActionOnGOType.SHOW, x, y, w, z);
         Connect(start, multi);
-        Manager(start, multi, tapX, tapY, join);
+        Manager(start, multi, tapX, tapY, tapW, join);
 
         Tap(x);
         Assert.Null(Shown(z));
@@ -586,9 +585,11 @@ public class GraphTests : HostTest
         Assert.Null(start.duplicateNode(new Vector2(0, 0)));
         wait.repeated = 3;
         wait.endActionOnGO.Add(new ActionOnGO());
+        wait.stepActionOnGO.Add(new ActionOnGO());
         WaitNode copy = (WaitNode)wait.duplicateNode(new Vector2(5, 5));
         Assert.Equal(3, copy.repeated);
         Assert.NotSame(wait.endActionOnGO, copy.endActionOnGO);
+        Assert.Equal(wait.stepActionOnGO, copy.stepActionOnGO);
         wait.NodeGUI();
         Assert.Equal(new[] { 180f, 250f }, new[] { wait.rect.width, wait.rect.height });
 

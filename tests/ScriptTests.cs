@@ -84,12 +84,14 @@ public class ScriptTests : HostTest
     }
 
     [Fact]
-    public void A_mixed_pair_works_both_ways_and_src_dst_names_follow_the_pair()
+    public void A_mixed_pair_works_both_ways_and_src_dst_names_follow_the_rule()
     {
         GameObject cat = Stated("cat", 0, 0), dog = Stated("dog", 2, 0), cow = Stated("cow", 4, 0), hen = Stated("hen", 6, 0);
         GameObject cat_bowl = Stated("cat_bowl", 0, 4), dog_bowl = Stated("dog_bowl", 2, 4), hen_bowl = Stated("hen_bowl", 6, 4);
         GameObject bowl = new GameObject("dst_bowl");
-        OldManager(new KigaElementComplex[0], new KigaPair {
+        GameObject lamp1 = Stated("lamp1", 0, -3), lamp2 = Stated("lamp2", 2, -3), lamp1_bulb = Stated("lamp1_bulb", 0, -6), lamp2_bulb = Stated("lamp2_bulb", 2, -6);
+        KigaAction ring = new KigaAction { audioClip = Clip("ring") };
+        OldManager(new[] { Rule(DalsadexDragType.CLICK, new[] { lamp1, lamp2 }, new GameObject[0], ring, Set(new GameObject("src_bulb"), 3)) }, new KigaPair {
             dragType = DalsadexDragType.DROP, myStateFrom = 1, myStateTo = 1, destationStateFrom = 1, destationStateTo = 1, stateTo = new[] { Set(bowl, 2) },
             pairs = new[] { new KigaSinglePair { source = cat, destation = dog, mixed = true }, new KigaSinglePair { source = cow, destation = hen } } });
 
@@ -99,6 +101,9 @@ public class ScriptTests : HostTest
         Assert.Equal(2, KigaState.getState(cat_bowl));
         Drag(hen, cow);
         Assert.Equal(1, KigaState.getState(hen_bowl));
+        Tap(lamp2);
+        Assert.Equal(new[] { 1, 3 }, new[] { KigaState.getState(lamp1_bulb), KigaState.getState(lamp2_bulb) });
+        Assert.Contains("Sound: ring", Log);
     }
 
     [Fact]
@@ -258,7 +263,7 @@ public class ScriptTests : HostTest
     {
         GameObject a = Sprite("a", 0, 0), b = Sprite("b", 2, 0), c = Sprite("c", 4, 0), gate = Stated("gate", 0, 5);
         GameObject line = (GameObject)Resources.Load("line");
-        line.AddComponent<LineRenderer>();
+        line.AddComponent<LineRenderer>().SetVertexCount(2);
         DalsadexSequence sequence = new GameObject("sequence").AddComponent<DalsadexSequence>();
         sequence.touchInputMask = 1;
         sequence.objects = new[] { a, b, c };
@@ -275,7 +280,7 @@ public class ScriptTests : HostTest
         Assert.Equal(new[] { Color.green, Color.red }, new[] { a.GetComponent<Renderer>().material.GetColor("_Color"), b.GetComponent<Renderer>().material.GetColor("_Color") });
         Touch(TouchPhase.Moved, 2, 0, 2);
         LineRenderer first = GameObject.Find("line(Clone)").GetComponent<LineRenderer>();
-        Assert.Equal(new Vector3(2, 0, -1), first.GetPosition(1));
+        Assert.Equal(new[] { new Vector3(0, 0, -1), new Vector3(2, 0, -1) }, new[] { first.GetPosition(0), first.GetPosition(1) });
         Touch(TouchPhase.Moved, 4, 0, 2);
         Assert.Equal(new[] { 3, -1 }, new[] { KigaState.getState(gate), animator.GetInteger("opened") });
         Assert.Contains("Sound: open", Log);
@@ -325,7 +330,7 @@ public class ScriptTests : HostTest
         choice.langsprite = new[] { Sprite(Texture("en")), Sprite(Texture("pl")), Sprite(Texture("de")) };
         choice.langname = new[] { "English", "Polski", "Deutsch" };
         Wait(0.2f);
-        Assert.Equal(new[] { "pl", "Polski" }, new[] { Shown(button), PlayerPrefs.GetString("langname") });
+        Assert.Equal(new[] { "pl", "Polski", "Cześć" }, new[] { Shown(button), PlayerPrefs.GetString("langname"), text.GetComponent<TextMesh>().text });
 
         Tap(button);
         Assert.Equal(new[] { "de", "Deutsch", "Hallo" }, new[] { Shown(button), PlayerPrefs.GetString("langname"), text.GetComponent<TextMesh>().text });
@@ -348,7 +353,15 @@ public class ScriptTests : HostTest
     [Fact]
     public void The_info_buttons_show_the_panel_and_the_scene_text_and_SetShowState_false_hides_it()
     {
-        GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/InfoAboutScene")) as GameObject;
+        GameObject sun = Sprite("sun", 4, 0);
+        StartNode start = Node<StartNode>();
+        EventNode tapSun = Node<EventNode>(), tapAgain = Node<EventNode>();
+        tapSun.srcGameObject.Add(sun);
+        tapAgain.srcGameObject.Add(sun);
+        Connect(start, tapSun);
+        Connect(tapSun, tapAgain);
+        Manager(start, tapSun, tapAgain);
+        GameObject panel = GameObject.Find("InfoAboutScene(Clone)");
         GameObject close = new GameObject("close");
         close.transform.parent = panel.transform;
         GameObject options = new GameObject("Option Panel");
@@ -356,13 +369,15 @@ public class ScriptTests : HostTest
         Sprite("info", 0, 0).AddComponent<showinfo>();
         Sprite("about", 2, 0).AddComponent<AboutSceneInfo>();
         Wait(0.2f);
+        Tap(sun);
 
         AboutSceneInfo.SetShowState(false);
         options.SetActive(false);
         Assert.False(panel.activeSelf || close.activeSelf);
+        PlayerPrefs.SetInt("lang", 0);
         Tap(GameObject.Find("info"));
         Assert.True(panel.activeSelf && options.activeSelf);
-        Assert.Equal("O farmie", text.GetComponent<TextMesh>().text);
+        Assert.Equal("About the farm", text.GetComponent<TextMesh>().text);
         AboutSceneInfo.SetShowState(false);
         float before = Time.time;
         Tap(GameObject.Find("about"));

@@ -240,8 +240,8 @@ namespace IxriTix
 
         /// <summary>
         /// Only objects that a waiting event lets the user act on keep an enabled 2D collider.
-        /// Objects with DalsadexIcon, showinfo or backToMenu are left as they are, and every other
-        /// object in the scene has its collider turned off.
+        /// Objects with DalsadexIcon, showinfo, backToMenu or AboutSceneInfo are left as they are,
+        /// and every other object in the scene has its collider turned off.
         /// </summary>
         protected void setCollidersState()
         {
@@ -259,7 +259,8 @@ namespace IxriTix
                 DalsadexIcon dalsadexIcon = gameObject.GetComponent<DalsadexIcon>();
                 showinfo showinfo = gameObject.GetComponent<showinfo>();
                 backToMenu backToMenu = gameObject.GetComponent<backToMenu>();
-                if (dalsadexIcon != null || showinfo != null || backToMenu != null)
+                AboutSceneInfo aboutSceneInfo = gameObject.GetComponent<AboutSceneInfo>();
+                if (dalsadexIcon != null || showinfo != null || backToMenu != null || aboutSceneInfo != null)
                 {
                     gameObjectsWithoutCollider.Remove(gameObject);
                 }
@@ -877,13 +878,15 @@ namespace IxriTix
             if(neighbours.Count > 0)
             {
                 Token.tokenList.Remove(token);
-                // Moving the siblings onto the join node makes each of them go through this method
-                // on a later step, so the last one to arrive falls into the StepJoinToken branch.
+                // Moving the siblings onto the join node and waking them makes each of them go
+                // through this method on a later step, so the last one to arrive falls into the
+                // StepJoinToken branch.
                 if (neighbours.Count <= joinNode.activePathsOnFinish)
                 {
                     foreach (var ne in neighbours)
                     {
                         ne.CurrentNode = joinNode;
+                        ne.tokenState = TokenState.ACTIVE;
                     }
                     ChangeOccured();
                 }
