@@ -118,7 +118,9 @@ public class DalsadexManager : MonoBehaviour {
 						if (enode.actionType == DalsadexDragType.CLICK){
 							if (algorithm.canBeClicked(token, recipient)){
 								token.touchedObject = recipient;
-								clickEvent(token, recipient);
+								if (clickEvent(token, recipient)){
+									Token.tokenList.RemoveAt(j--);
+								}
 							}
 						}else if (enode.actionType == DalsadexDragType.DRAG){
 							if (algorithm.canBeMoved(token, recipient)){
@@ -139,7 +141,9 @@ public class DalsadexManager : MonoBehaviour {
 						}else if (enode.actionType == DalsadexDragType.CHECKBOX_CLICK){
 							if (algorithm.canBeChecked(token, recipient)){
 								token.touchedObject = recipient;
-								checkedEvent(token, recipient);
+								if (checkedEvent(token, recipient)){
+									Token.tokenList.RemoveAt(j--);
+								}
 							}
 						}
 					}
@@ -299,6 +303,10 @@ public class DalsadexManager : MonoBehaviour {
 
 			token.touchedObject.GetComponent<Renderer>().material.SetColor ("_Color", Color.white);
 			setEnabled(token.touchedObject, true);
+			Animator an = (Animator) token.touchedObject.GetComponent("Animator");
+			if (an){
+				an.enabled = true;
+			}
 		}
 		
 		this.hashtable.Remove(fingerID);
@@ -341,7 +349,7 @@ public class DalsadexManager : MonoBehaviour {
 							// Whatever the drop result, RemoveTouchedObject below sends every held
 							// object back to initPosition.
 							if (dropEvent(actToken, recipient, deltaTime)){
-
+								Token.tokenList.Remove(actToken);
 							}
 						}
 					}
@@ -358,7 +366,7 @@ public class DalsadexManager : MonoBehaviour {
 						GameObject dad = algorithm.findGameObjectForToken(dstGo, actToken);
 						if (recipient == dad){
 							if (matchEvent(actToken, recipient, deltaTime)){
-
+								Token.tokenList.Remove(actToken);
 							}
 						}
 					}

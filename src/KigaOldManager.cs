@@ -49,10 +49,10 @@ public class KigaOldManager : MonoBehaviour
     {
         foreach (KigaElement behaviour in behaviours)
         {
-            // A rule that is still in its wait time is skipped, so a second touch during the wait
-            // does not start a click or a drag.
-            if (behaviour.nextBehaviourTime > Time.time)
-                continue;
+            // A rule of the touched object that is still in its wait time ends the search, so a
+            // second touch during the wait does not start a click or a drag through another rule.
+            if (behaviour.nextBehaviourTime > Time.time && recipient == behaviour.source)
+                break;
             if (recipient == behaviour.source)
             {
                 // Clicking is checked before dragging, so an object that has both a matching CLICK
@@ -155,7 +155,7 @@ public class KigaOldManager : MonoBehaviour
 
                         foreach (var action in behaviour.stateTo)
                         {
-                            setState(action.obj, action.actionType, action.value, null);
+                            setState(action.obj, action.actionType, action.value, obj);
                             if (action.audioClip != null)
                             {
                                 Camera.main.GetComponent<AudioSource>().PlayOneShot(action.audioClip);
@@ -811,7 +811,7 @@ public class KigaOldManager : MonoBehaviour
                     {
                         foreach (var action in behaviour.stateTo)
                         {
-                            setState(action.obj, action.actionType, action.value, null);
+                            setState(action.obj, action.actionType, action.value, obj);
                             if (action.audioClip != null)
                             {
                                 Camera.main.GetComponent<AudioSource>().PlayOneShot(action.audioClip);
@@ -881,10 +881,13 @@ public class KigaOldManager : MonoBehaviour
         }
         else if (type == KigaActionType.COPY)
         {
-            // COPY needs a source object that has KigaState; click actions pass null as the
-            // source.
+            // COPY takes the source's state; click actions pass the clicked object as the source,
+            // and a source without KigaState leaves the state unchanged.
             KigaState incrSrc = (KigaState)src.GetComponent("KigaState");
-            incr.state = incrSrc.state;
+            if (incrSrc != null)
+            {
+                incr.state = incrSrc.state;
+            }
         }
     }
     /// <summary>

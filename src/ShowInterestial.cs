@@ -19,7 +19,7 @@ public class ShowInterestial : MonoBehaviour {
 	void Start () {
 		if (firstTime == false)
 		{
-			if (System.DateTime.Now.Subtract(lastTime).Minutes >= 10)
+			if (System.DateTime.Now.Subtract(lastTime).TotalMinutes >= 10)
 			{
 				lastTime = System.DateTime.Now;
 			}

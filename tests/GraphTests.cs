@@ -76,6 +76,7 @@ public class GraphTests : HostTest
         Assert.Contains("Sound: yes", Log);
         Assert.Equal(new Vector3(0, 0, 0), apple.transform.position);
         Assert.Equal(Color.white, apple.GetComponent<Renderer>().material.GetColor("_Color"));
+        Assert.Empty(Token.tokenList);
     }
 
     [Fact]
@@ -109,13 +110,19 @@ public class GraphTests : HostTest
     public void Holding_over_the_target_runs_the_end_actions_but_not_over_a_fake_one()
     {
         GameObject bee = Sprite("bee", 0, 0), flower = Sprite("flower", 3, 0), weed = Sprite("weed", 0, 3);
+        Animator wings = bee.AddComponent<Animator>();
         EventNode hold = Event(DalsadexDragType.DRAG, new[] { bee }, flower, weed);
         hold.fakeObjects.Add(weed);
         hold.fakeSound.audioClip = Clip("buzz");
         hold.endActionOnGO.Add(Action(flower, ActionOnGOType.MOVE_UP));
+        EventNode again = Event(DalsadexDragType.DRAG, new[] { bee }, flower), tapWeed = Event(DalsadexDragType.CLICK, new[] { weed });
+        again.untouchObjAfterFinished = true;
+        again.endActionOnGO.Add(Action(flower, ActionOnGOType.MOVE_UP));
         StartNode start = Start(ActionOnGOType.SHOW, bee, flower, weed);
         Connect(start, hold);
-        Manager(start, hold);
+        Connect(hold, again);
+        Connect(hold, tapWeed);
+        Manager(start, hold, again, tapWeed);
 
         Touch(TouchPhase.Began, 0, 0);
         Touch(TouchPhase.Moved, 0, 3, 3);
@@ -124,8 +131,13 @@ public class GraphTests : HostTest
         Wait(0.2f);
         Touch(TouchPhase.Moved, 3, 0, 6);
         Assert.Equal(2, KigaState.getState(flower));
+        Touch(TouchPhase.Moved, 3, 0, 6);
+        Assert.Equal(2, KigaState.getState(flower));
         Touch(TouchPhase.Ended, 3, 0);
         Assert.Equal(new Vector3(0, 0, 0), bee.transform.position);
+        Drag(bee, flower);
+        Assert.Equal(3, KigaState.getState(flower));
+        Assert.True(wings.enabled);
     }
 
     [Fact]
@@ -147,6 +159,7 @@ public class GraphTests : HostTest
         Assert.Equal("box", Shown(box));
         Drag(red, box);
         Assert.Null(Shown(box));
+        Assert.Empty(Token.tokenList);
     }
 
     [Fact]
@@ -181,7 +194,7 @@ public class GraphTests : HostTest
         round.endActionOnGO.Add(Action(pen, ActionOnGOType.HIDE));
         StartNode start = Start(ActionOnGOType.SHOW, pen);
         EndNode end = Node<EndNode>();
-        end.audioClip = Clip("bravo");
+        KGAlgorithm.scenesNames.Add("menu");
         Connect(start, round);
         Connect(round, end);
         Manager(start, round, end);
@@ -200,6 +213,8 @@ public class GraphTests : HostTest
         Touch(TouchPhase.Ended, 6, 0);
         Wait(0.2f);
         Assert.Equal(new string[] { null, null, null, null }, new[] { Shown(a), Shown(b), Shown(c), Shown(pen) });
+        Wait(0.3f);
+        Assert.Equal("menu", Scene);
     }
 
     [Fact]
@@ -272,6 +287,7 @@ public class GraphTests : HostTest
         Assert.Null(Shown(done));
         Tap(stone);
         Assert.Equal("done", Shown(done));
+        Assert.Empty(Token.tokenList);
     }
 
     [Fact]
@@ -411,6 +427,7 @@ public class GraphTests : HostTest
         Assert.Equal("x", Shown(x));
         Tap(x);
         Assert.Null(Shown(x));
+        Assert.Empty(Token.tokenList);
     }
 
     [Fact]

@@ -109,22 +109,28 @@ public class ScriptTests : HostTest
     [Fact]
     public void A_rule_waits_its_waittime_and_copy_takes_the_source_state()
     {
-        GameObject lamp = Stated("lamp", 0, 0), light = Stated("light", 2, 0), key = Stated("key", 0, 3, 4), door = Stated("door", 4, 3);
-        KigaElementComplex click = Rule(DalsadexDragType.CLICK, new[] { lamp }, new GameObject[0], Set(light, 1, KigaActionType.INCREMENT));
+        GameObject lamp = Stated("lamp", 0, 0), light = Stated("light", 2, 0), key = Stated("key", 0, 3, 4), door = Stated("door", 4, 3), mirror = Stated("mirror", 6, 0, 0);
+        KigaElementComplex click = Rule(DalsadexDragType.CLICK, new[] { lamp }, new GameObject[0], Set(light, 1, KigaActionType.INCREMENT), Set(mirror, 0, KigaActionType.COPY));
         click.waittime = 1;
         KigaElementComplex copy = Rule(DalsadexDragType.DROP, new[] { key }, new[] { door }, Set(door, 0, KigaActionType.COPY));
         copy.myStateFrom = 4;
         copy.myStateTo = 4;
-        OldManager(new[] { click, copy });
+        KigaElementComplex bell = Rule(DalsadexDragType.CLICK, new[] { Sprite("bell", 8, 0) }, new GameObject[0], Set(mirror, 0, KigaActionType.COPY), Set(light, 1, KigaActionType.INCREMENT));
+        bell.myStateFrom = -1;
+        bell.myStateTo = -1;
+        OldManager(new[] { click, copy, bell });
 
         Tap(lamp);
         Tap(lamp);
         Assert.Equal(2, KigaState.getState(light));
+        Assert.Equal(1, KigaState.getState(mirror));
         Wait(1);
         Tap(lamp);
         Assert.Equal(3, KigaState.getState(light));
         Drag(key, door);
         Assert.Equal(4, KigaState.getState(door));
+        Tap(bell.source[0]);
+        Assert.Equal(new[] { 4, 1 }, new[] { KigaState.getState(light), KigaState.getState(mirror) });
     }
 
     [Fact]

@@ -651,13 +651,13 @@ namespace IxriTix
                 if (!isScenePresent)
                 {
                     changeSceneName = "back";
-                    // This needs endNode.audioClip. A null clip makes .length throw.
-                    changeSceneTime = Time.time + endNode.audioClip.length + 0.1f;
+                    // Without a clip, the change comes 0.1 seconds after the exit time.
+                    changeSceneTime = Time.time + (endNode.audioClip != null ? endNode.audioClip.length : 0) + 0.1f;
                 }
                 else
                 {
                     changeSceneName = endNode.changeSceneTo;
-                    changeSceneTime = Time.time + endNode.audioClip.length + 0.1f;
+                    changeSceneTime = Time.time + (endNode.audioClip != null ? endNode.audioClip.length : 0) + 0.1f;
                 }
                 
                 return true;
@@ -1172,13 +1172,11 @@ namespace IxriTix
                         DalsadexUtils.setState(obj, actState - 1);
                         break;
 
-                    // Animation toggles use a.obj without resolving it for the token, so src, dst
-                    // and parameter names are not substituted here.
                     case ActionOnGOType.ALLOW_ANIMATION_SHOW:
-                        DalsadexUtils.setAnimationState(a.obj, a.animationState, true);
+                        DalsadexUtils.setAnimationState(obj, a.animationState, true);
                         break;
                     case ActionOnGOType.ALLOW_ANIMATION_HIDE:
-                        DalsadexUtils.setAnimationState(a.obj, a.animationState, false);
+                        DalsadexUtils.setAnimationState(obj, a.animationState, false);
                         break;
                     case ActionOnGOType.CHANGE_TEXTURE_TO_TOUCHED_OBJ:
                         // This needs token.touchedObject with a sprite. Without one the
@@ -1488,10 +1486,14 @@ namespace IxriTix
                         // segment that follows the finger.
                         changeLinePosition(token, Vector3.zero, false);
                         this.NextStateToken(token);
-                        // The branch result is ignored and the caller only learns about releasing
-                        // the object. The token stays in the list and relies on the MultiPathNode
-                        // and removal logic in StepUpdate when it branched.
-                        this.StepBranchToken(token, eventNode);
+                        // The caller only learns about releasing the object, so a token that
+                        // branched or had no output is dropped here, and leaves its node so that
+                        // the finger still holding it cannot fire the event again.
+                        if (this.StepBranchToken(token, eventNode))
+                        {
+                            Token.tokenList.Remove(token);
+                            token.CurrentNode = null;
+                        }
                         roundMoveEventEnd(eventNode);
                         Debug.Log("eventNode.untouchObjAfterFinished : " + eventNode.untouchObjAfterFinished);
                         if (eventNode.untouchObjAfterFinished)
@@ -1516,7 +1518,11 @@ namespace IxriTix
                     this.playSound(token, eventNode.endSound, token.touchedObject, secondObject);
                     changeLinePosition(token, Vector3.zero, false);
                     this.NextStateToken(token);
-                    this.StepBranchToken(token, eventNode);
+                    if (this.StepBranchToken(token, eventNode))
+                    {
+                        Token.tokenList.Remove(token);
+                        token.CurrentNode = null;
+                    }
                     roundMoveEventEnd(eventNode);
 
                     Debug.Log("eventNode.untouchObjAfterFinished : " + eventNode.untouchObjAfterFinished);
