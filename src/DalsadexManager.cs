@@ -303,9 +303,10 @@ public class DalsadexManager : MonoBehaviour {
 
 			token.touchedObject.GetComponent<Renderer>().material.SetColor ("_Color", Color.white);
 			setEnabled(token.touchedObject, true);
-			Animator an = (Animator) token.touchedObject.GetComponent("Animator");
-			if (an){
-				an.enabled = true;
+			// The animator turned off at the grab runs again, unless an end action hid the object
+			// (state 0 freezes its pose).
+			if (DalsadexUtils.getState(token.touchedObject) != 0){
+				DalsadexUtils.setAnimatorState(token.touchedObject, true);
 			}
 		}
 		

@@ -63,8 +63,10 @@ public class GraphTests : HostTest
     public void Drop_on_the_target_runs_the_end_actions_and_the_object_goes_back()
     {
         GameObject apple = Sprite("apple", 0, 0), basket = Sprite("basket", 3, 0), box = Sprite("box", 0, 3);
+        Animator sway = apple.AddComponent<Animator>();
         EventNode drop = Event(DalsadexDragType.DROP, new[] { apple }, basket);
         drop.endActionOnGO.Add(Action(basket, ActionOnGOType.HIDE));
+        drop.endActionOnGO.Add(Action(apple, ActionOnGOType.HIDE));
         drop.endSound.audioClip = Clip("yes");
         Connect(Start(ActionOnGOType.SHOW, apple, basket, box), drop);
         Manager(drop.Inputs[0].connection.body, drop);
@@ -76,6 +78,7 @@ public class GraphTests : HostTest
         Assert.Contains("Sound: yes", Log);
         Assert.Equal(new Vector3(0, 0, 0), apple.transform.position);
         Assert.Equal(Color.white, apple.GetComponent<Renderer>().material.GetColor("_Color"));
+        Assert.False(sway.enabled);
         Assert.Empty(Token.tokenList);
     }
 
