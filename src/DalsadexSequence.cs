@@ -215,7 +215,7 @@ public class DalsadexSequence : MonoBehaviour {
 					kt.initPosition = cubeObject.transform.position;
 					
 					// Hashtable.Add throws if this finger id is already tracked.
-					hashtable.Add ((object)fingerID, kt);
+					hashtable.Add (fingerID, kt);
 					
 					cubeObject.GetComponent<Renderer>().material.SetColor("_Color",Color.green);
 					chosenElements.Add (cubeObject);
@@ -233,10 +233,10 @@ public class DalsadexSequence : MonoBehaviour {
 	/// </summary>
 	private void DTouchMove(Vector2 position, int fingerID, float deltatime)
 	{
-		if(hashtable.ContainsKey((object)fingerID) == false)
+		if(hashtable.ContainsKey(fingerID) == false)
 			return;
 		
-		DalsadexTouched kt = (DalsadexTouched)hashtable[(object)fingerID];
+		DalsadexTouched kt = (DalsadexTouched)hashtable[fingerID];
 		if(kt == null)
 			return;
 		
@@ -246,7 +246,7 @@ public class DalsadexSequence : MonoBehaviour {
 			
 			LineRenderer lr = (LineRenderer)lineObject.GetComponent("LineRenderer");
 			
-			Ray ray = Camera.main.ScreenPointToRay ((Vector3)position);
+			Ray ray = Camera.main.ScreenPointToRay (position);
 			
 			lr.SetPosition (1,new Vector3(ray.origin.x,ray.origin.y,-1));
 		}
@@ -272,10 +272,10 @@ public class DalsadexSequence : MonoBehaviour {
 	/// </summary>
 	private void DTouchUp(Vector2 position, int fingerID)
 	{
-		if(hashtable.ContainsKey((object)fingerID) == false)
+		if(hashtable.ContainsKey(fingerID) == false)
 			return;
 		
-		DalsadexTouched kt = (DalsadexTouched)hashtable[(object)fingerID];
+		DalsadexTouched kt = (DalsadexTouched)hashtable[fingerID];
 		if(kt == null)
 			return;
 		

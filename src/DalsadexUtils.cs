@@ -275,7 +275,6 @@ public abstract class DalsadexUtils
         if (animationState == null)
             return false;
 
-        int maxState = 1;
         foreach (DalsadexAnimationStateElement elem in animationState.frames)
         {
             if (stateId >= elem.myStateFrom && stateId <= elem.myStateTo)
