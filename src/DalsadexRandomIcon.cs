@@ -53,13 +53,13 @@ public class DalsadexRandomIcon : MonoBehaviour
 			DalsadexUtils.changeScene("scene_helpus");
 		}
 	}
-	private static void setScene(string icon_pair)
+	private static void setScene(string sceneName)
 	{
 		if (DalsadexUtils.IsHelpUsRemoved())
-			DalsadexUtils.changeScene(icon_pair);
+			DalsadexUtils.changeScene(sceneName);
 		else
 		{
-			DalsadexIcon.nextScene = icon_pair;
+			DalsadexIcon.nextScene = sceneName;
 			DalsadexUtils.changeScene("scene_helpus");
 		}
 	}

@@ -86,9 +86,9 @@ public class JoinPathNode : DalsadexNode
     {
         var returnList = new List<GameObject>();
         // Adds one entry per action, including null objects and repeats.
-        foreach (var obj in afterAction)
+        foreach (var action in afterAction)
         {
-            returnList.Add(obj.obj);
+            returnList.Add(action.obj);
         }
         return returnList;
     }

@@ -138,9 +138,9 @@ public class MultiPathNode : DalsadexNode
         var returnList = new List<GameObject>();
 
         // Collects only each entry's objs; paramName objects are not included.
-        foreach (var obj in parameters)
+        foreach (var parameter in parameters)
         {
-            returnList.AddRange(obj.objs);
+            returnList.AddRange(parameter.objs);
         }
 
         return returnList;

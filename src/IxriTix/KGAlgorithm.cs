@@ -1192,8 +1192,8 @@ namespace IxriTix
                             if (srcObj != null)
                         {
                             var srcDalsadexState = srcObj.GetComponent<KigaState>();
-                            var srcDalsadexAniamtionState = srcObj.GetComponent<DalsadexAnimationState>();
-                            if (srcDalsadexState == null || srcDalsadexAniamtionState == null)
+                            var srcDalsadexAnimationState = srcObj.GetComponent<DalsadexAnimationState>();
+                            if (srcDalsadexState == null || srcDalsadexAnimationState == null)
                             {
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();
                                 if(gmSR != null && gmSR.sprite != null)
@@ -1207,7 +1207,7 @@ namespace IxriTix
                                 SpriteRenderer gmSR = srcObj.GetComponent<SpriteRenderer>();//in case of 8 action it will get the next texture to the current one (or pointed as copyTextureSource)
                                 if (gmSR != null && gmSR.sprite != null)
                                 {
-                                    var texture = srcDalsadexAniamtionState.findNextTexture(srcDalsadexState.state);
+                                    var texture = srcDalsadexAnimationState.findNextTexture(srcDalsadexState.state);
                                         int indx4 = DalsadexUtils.AddTextureIfNotExists(obj, texture);
                                         DalsadexUtils.setState(obj, indx4);
                                 }
