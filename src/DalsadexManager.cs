@@ -304,8 +304,8 @@ public class DalsadexManager : MonoBehaviour {
 			token.touchedObject.GetComponent<Renderer>().material.SetColor ("_Color", Color.white);
 			setEnabled(token.touchedObject, true);
 			// The animator turned off at the grab runs again, unless an end action hid the object
-			// (state 0 freezes its pose).
-			if (DalsadexUtils.getState(token.touchedObject) != 0){
+			// (HIDE_STATE freezes its pose).
+			if (DalsadexUtils.getState(token.touchedObject) != KGAlgorithm.HIDE_STATE){
 				DalsadexUtils.setAnimatorState(token.touchedObject, true);
 			}
 		}

@@ -42,7 +42,7 @@ public abstract class DalsadexUtils
             anim.enabled = state;
     }
     /// <summary>
-    /// Null objects and objects without KigaState are ignored. Setting state 0 also disables the
+    /// Null objects and objects without KigaState are ignored. Setting HIDE_STATE also disables the
     /// Animator, which freezes the current pose.
     /// </summary>
     public static void setState(GameObject obj, int value)
@@ -53,7 +53,7 @@ public abstract class DalsadexUtils
         if (state == null)
             return;
         state.state = value;
-        if (value == 0)
+        if (value == IxriTix.KGAlgorithm.HIDE_STATE)
         {
             setAnimatorState (obj, false);
         }
