@@ -1,4 +1,4 @@
-// The node-graph jobs (1 to 7, 16 and 17 of JOBS.md), played through DalsadexManager and the player loop.
+// The node-graph jobs, played through DalsadexManager and the player loop.
 using System.Collections.Generic;
 using IxriTix;
 using NodeEditorFramework;

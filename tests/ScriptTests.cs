@@ -1,4 +1,4 @@
-// The other scripts' jobs (8 to 15 of JOBS.md), each started by Unity's callbacks through the player loop.
+// The other scripts' jobs, each started by Unity's callbacks through the player loop.
 using System;
 using UnityEngine;
 using Xunit;
